@@ -3,9 +3,10 @@
 cd "$(dirname "$0")/.."
 DB=src/App_Data/Leads.db LOG=src/App_Data/exceptions.log URL=http://127.0.0.1:8080/Default.aspx J=$(mktemp -d)
 rm -f $DB $LOG && sqlite3 $DB < src/App_Data/schema.sql || exit 1
+cp src/web.config $J && sed -i 's/"CHANGEME"/"TESTKEY1"/' src/web.config
 setsid make -s start > $J/site.log 2>&1 &
 SITE=$!
-trap 'kill -- -$SITE; rm -rf $J' EXIT
+trap 'kill -- -$SITE; cp $J/web.config src; rm -rf $J' EXIT
 for i in $(seq 60); do curl -sf -o /dev/null $URL && break; sleep 1; done
 
 pass=0 fail=0
@@ -22,7 +23,7 @@ get() { curl -s -b $J/c -c $J/c -D $J/h -o $J/page "$URL$1"; }
 lead() {
     curl -s -b $J/c -c $J/c -D $J/h -o $J/page "$URL$1" --data-urlencode "__VIEWSTATE=$(field __VIEWSTATE)" \
         --data-urlencode "__EVENTVALIDATION=$(field __EVENTVALIDATION)" -d btnSubmit=Continue --data-urlencode "Fname=$2" \
-        -d LName=Lee -d Address1=1+Main+St -d City=Dover -d county=Kent --data-urlencode "Zip=$3" \
+        -d LName=Lee -d Address1=1+Main+St -d Address2=Apt+2 -d City=Dover -d county=Kent --data-urlencode "Zip=$3" \
         --data-urlencode "Phone=(302) 555-0101" --data-urlencode "Email=$4"
 }
 
@@ -52,9 +53,9 @@ result "5 pixel placed live and with tm=pixel, not with another tm"
 
 get "?vid=old&src=ad"; id=$(visit); lead "?vid=old&src=ad" Ann 19901 ann@example.com
 vid=$(location | sed -n 's/.*\/billing_info\.aspx?fpid=196&vid=\([^&]*\)&src=ad$/\1/p')
-[ "$(status)" = 302 ] && [ -n "$vid" ] && [ "$(sql "SELECT Phone, Valid FROM ContactInfo WHERE VisitID = $id")" = "3025550101|1" ] &&
+[ "$(status)" = 302 ] && [ -n "$vid" ] && [ "$(sql "SELECT Phone, Address2, Valid FROM ContactInfo WHERE VisitID = $id")" = "3025550101|Apt 2|1" ] &&
     [ "$(printf '%b' "${vid//%/\\x}" | base64 -d | openssl des-cbc -d -provider legacy -provider default \
-        -K 4348414e47454d45 -iv 1234567890abcdef)" = $id ]
+        -K 544553544b455931 -iv 1234567890abcdef)" = $id ]
 result "6 valid lead saved and sent on to billing with the encrypted vid"
 
 get ""; id=$(visit); lead "" "" 123 ann@example.com

@@ -168,11 +168,11 @@ public partial class _Default : System.Web.UI.Page, System.Web.SessionState.IReq
 
             if (strPageError.Length == 0)
             {
-                Functions.InsertContactInfo(Convert.ToInt32(ViewState["VisitID"]), iPageID, Fname.Text, LName.Text, Address1.Text, null, City.Text, county.SelectedValue, Zip.Text, Email.Text, Phone.Text, 1, "");
+                Functions.InsertContactInfo(Convert.ToInt32(ViewState["VisitID"]), iPageID, Fname.Text, LName.Text, Address1.Text, Address2.Text, City.Text, county.SelectedValue, Zip.Text, Email.Text, Phone.Text, 1, "");
             }
             else
             {
-                Functions.InsertContactInfo(Convert.ToInt32(ViewState["VisitID"]), iPageID, Fname.Text, LName.Text, Address1.Text, null, City.Text, county.SelectedValue, Zip.Text, Email.Text, Phone.Text, 0, strPageError);
+                Functions.InsertContactInfo(Convert.ToInt32(ViewState["VisitID"]), iPageID, Fname.Text, LName.Text, Address1.Text, Address2.Text, City.Text, county.SelectedValue, Zip.Text, Email.Text, Phone.Text, 0, strPageError);
             }
         }
         catch (Exception ex)
@@ -199,7 +199,7 @@ public partial class _Default : System.Web.UI.Page, System.Web.SessionState.IReq
 
             Encryption64 enc = new Encryption64();
             string str_VID = ViewState["VisitID"].ToString();
-            strURL += "&vid=" + HttpUtility.UrlEncode(enc.Encrypt(Convert.ToString(str_VID), "CHANGEME"));
+            strURL += "&vid=" + HttpUtility.UrlEncode(enc.Encrypt(Convert.ToString(str_VID), System.Configuration.ConfigurationManager.AppSettings["VisitIDKey"]));
 
             for (int i = 0; i <= Request.QueryString.Count - 1; i++)
 
