@@ -140,10 +140,10 @@ public partial class _Default : System.Web.UI.Page, System.Web.SessionState.IReq
         
 
         // Phonenumbers remove '-' '(' ')' '.' ' '
-        string rawredphone = Phone.Text;
+        string rawPhone = Phone.Text;
         string Pattern = @"[\(\)\s\-\+\.]";
         Regex reg = new Regex(Pattern);
-        Phone.Text = reg.Replace(rawredphone, "");
+        Phone.Text = reg.Replace(rawPhone, "");
 
         string strPageError = "";
         string strValidationError = "";
