@@ -47,8 +47,7 @@ public partial class _Default : System.Web.UI.Page, System.Web.SessionState.IReq
             hSessionID.Value = ViewState["SessionID"].ToString();
             //INSERT INTO VISITS
 
-            DataTable dt = new DataTable();
-            dt = Functions.TrackVisit(hVersionID.Value, ViewState["SessionID"].ToString(), Request.ServerVariables["HTTP_REFERER"], Request.ServerVariables["REMOTE_HOST"],
+            DataTable dt = Functions.TrackVisit(hVersionID.Value, ViewState["SessionID"].ToString(), Request.ServerVariables["HTTP_REFERER"], Request.ServerVariables["REMOTE_HOST"],
                     Request.ServerVariables["HTTP_USER_AGENT"], rplp_v_ID, Request.ServerVariables["QUERY_STRING"], Request.QueryString);
 
             if (dt.Rows.Count > 0)
@@ -199,7 +198,7 @@ public partial class _Default : System.Web.UI.Page, System.Web.SessionState.IReq
 
             Encryption64 enc = new Encryption64();
             string str_VID = ViewState["VisitID"].ToString();
-            strURL += "&vid=" + HttpUtility.UrlEncode(enc.Encrypt(Convert.ToString(str_VID), System.Configuration.ConfigurationManager.AppSettings["VisitIDKey"]));
+            strURL += "&vid=" + HttpUtility.UrlEncode(enc.Encrypt(str_VID, System.Configuration.ConfigurationManager.AppSettings["VisitIDKey"]));
 
             for (int i = 0; i <= Request.QueryString.Count - 1; i++)
 
